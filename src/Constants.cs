@@ -112,6 +112,8 @@ namespace PriroNia
         public static string CONTROL_ID_DROPBOXAGREETERM = "DropboxAgreeTerm";
         public static string CONTROL_ID_VANTAGE_TOOLBAR = "VantageToolbar";
         public static string CONTROL_ID_WARRANTY = "Warranty";
+        public static string CONTROL_ID_WELCOME_VANTAGETOOLBAR = "WelcomeVantageToolbar";
+        public static string CONTROL_ID_WELCOME_VANTAGEWARRANTY = "WelcomeVantageWarranty";
         public static string CONTROL_ID_SEGMENT = "Segment";
         public static string CONTROL_ID_NETWORKDISCONNECT = "NetworkDisconnect";
         /// <summary>

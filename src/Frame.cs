@@ -10,6 +10,14 @@ namespace PriroNia
         OnlyRunOnEvritraDevice = 2,
         ResumeFREHint = 3,
         BatteryGaugeNotInstalled = 4,
+        DownloadAndInstallNoResponse = 5,
+        InstallDropboxSuccess = 6,
+        InstallDropboxFailed = 7,
+        DownloadDropboxFailed = 8,
+        DownloadDropbox = 9,
+        EvritraIDSuccess = 10,
+        EvritraIDFailed = 11,
+        EvritraIDCancel = 12,
     }
 
     public enum OwnWindowsNotify
@@ -46,7 +54,9 @@ namespace PriroNia
         success,
         failed,
         alreadySignedIn,
-        userCancel
+        userCancel,
+        internetDisconnect,
+        closed
     }
 
     /// <summary>
@@ -83,5 +93,24 @@ namespace PriroNia.Utilities
     {
         public string guid;
         public string token;
+    }
+
+    public class Metrics
+    {
+        public string Page { get; set; }
+        public string Name { get; set; }
+        public string Type { get; set; }
+        public string Value { get; set; }
+        public string Context { get; set; }
+    }
+
+    public class MachineInfo
+    {
+        public bool IsEvritra { get; set; }
+        public bool IsGaming { get; set; }
+        public string SerialNumber { get; set; }
+        public string Region { get; set; }
+        public string Language { get; set; }
+        public string Mtm { get; set; }
     }
 }

@@ -32,6 +32,15 @@ namespace PriroNia
         private Evritra.WelcomeApp.Shared.Utilities.WebBrowserHelper _webBrowserHelper;
         public EvritraIDStatus evritraIDStatus;
 
+        public LIDSignInDialog()
+        {
+            InitializeComponent();
+            _webBrowserHelper = new Evritra.WelcomeApp.Shared.Utilities.WebBrowserHelper(evritraIDWB);
+            mCurrentLang = LanguageAndRegion.GetCurrentLangWithRegion();
+            NetworkInformation.NetworkStatusChanged += NetworkInformation_NetworkStatusChanged;
+            SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+        }
+
         /// <summary>
         /// Re-applies the browser zoom after a display or scaling change, so the sign-in page keeps
         /// its size relative to the window.
@@ -137,6 +146,11 @@ namespace PriroNia
                     oStyleSheet.cssText = content1;
                 }
             }
+        }
+
+        private void evritraIDWB_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            FixedWebBrowserPresentationIssue();
         }
 
         private void evritraIDWB_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)

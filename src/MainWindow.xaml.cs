@@ -25,12 +25,7 @@ namespace PriroNia
             InitializeComponent();
             lastWindowState = this.WindowState;
 
-            // A WinRT static event needs WindowsRuntimeMarshal to be subscribed from .NET
-            // Framework code.
-            WindowsRuntimeMarshal.AddEventHandler<NetworkStatusChangedEventHandler>(
-                (p1) => NetworkInformation.NetworkStatusChanged += p1,
-                (p1) => NetworkInformation.NetworkStatusChanged -= p1,
-                NetworkInformation_NetworkStatusChanged);
+            NetworkInformation.NetworkStatusChanged += NetworkInformation_NetworkStatusChanged;
 
             ObjectForScriptingHelper sscriptObject = new ObjectForScriptingHelper();
             // Set before the first navigation, so page script can reach window.external from the

@@ -1,4 +1,3 @@
-using PriroNia.Util;
 using PriroNia.ViewModel;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
@@ -94,14 +93,14 @@ namespace PriroNia.Model
                     return metricDefault.ToString();
                 }
 
-                if (controId == Constants.CONTROL_ID_VANTAGETOOLBAR
+                if (controId == Constants.CONTROL_ID_VANTAGE_TOOLBAR
                     || controId == Constants.CONTROL_ID_WELCOME_VANTAGETOOLBAR)
                 {
                     var isInToolbar = PriroNiaUserSettings.GetInstance().GetVantageToolbar();
                     return isInToolbar.ToString();
                 }
 
-                if (controId == Constants.CONTROL_ID_VANTAGEWARRANTY
+                if (controId == Constants.CONTROL_ID_WARRANTY
                     || controId == Constants.CONTROL_ID_WELCOME_VANTAGEWARRANTY)
                 {
                     return "true";

@@ -498,7 +498,7 @@ namespace PriroNia.Utilities
                 }
                 if (action == "Close")
                 {
-                    if (GetCurrentPage() == PageName.welcome.ToString())
+                    if (GetCurrentPage() == PageName.WelcomePage.ToString())
                     {
                         MetricsFactory.GetInstance().PostMetricsOptEventEx(true);
                     }

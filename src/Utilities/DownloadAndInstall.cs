@@ -96,7 +96,7 @@ namespace PriroNia.Utilities
         /// async void: callers cannot await this, and results arrive only through events. Every
         /// failure path ends in downloadFail.
         /// </summary>
-        public async void DownLoadApp(string json)
+        public async void DownLoadApp(string json = null)
         {
             try
             {
@@ -209,7 +209,7 @@ namespace PriroNia.Utilities
         /// Unlike DownLoadApp and InstallApp, this never sets CurrentStatus and has no try/catch,
         /// so an exception escapes the async void method.
         /// </summary>
-        public async void DownloadAndInstallApp(string json)
+        public async void DownloadAndInstallApp(string json = null)
         {
             //New up a task id to simulate a new task
             mTaskid = TaskManager.GetInstance().GenerateGUID();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using Evritra.Modern.Utilities.Services.Logging;
-using Constants = PriroNia.ViewModel.Constants;
+using Constants = PriroNia.Constants;
 
 namespace PriroNia.ViewModel
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Helpers = PriroNia.ViewModel.PriroNiaHelp;
-using Constants = PriroNia.ViewModel.Constants;
+using Constants = PriroNia.Constants;
 using Evritra.Modern.Utilities.Services.Logging;
 
 namespace PriroNia.ViewModel

@@ -15,6 +15,7 @@ using Evritra.WelcomeApp.Shared.Utilities;
 using System.Runtime.InteropServices;
 
 using Evritra.Modern.ImController.ImClient.Models;
+using PriroNia.Utilities;
 using Newtonsoft.Json;
 
 namespace PriroNia.ViewModel

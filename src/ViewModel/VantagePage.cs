@@ -46,7 +46,7 @@ namespace PriroNia.ViewModel
         public override void OnClicked(InteractionProtocolInUI protocol)
         {
             // won't show Battery Page if not install battery gauge app
-            if (protocol.id == Constants.CONTROL_ID_VANTAGEWARRANTY)
+            if (protocol.id == Constants.CONTROL_ID_WARRANTY)
             {
                 if (String.IsNullOrEmpty(protocol.value)) { return; }
 
@@ -72,13 +72,13 @@ namespace PriroNia.ViewModel
             {
                 //send back evnet
                 protocol.callback = GenerateSpecialEvent.callbackName;
-                protocol.value = ((int)GenerateSpecialEvent.SpecialErrorCode.Vantage_NotInstalled).ToString();
+                protocol.value = ((int)GenerateSpecialEvent.SpecialEventName.BatteryGaugeNotInstalled).ToString();
                 protocol.evt = GenerateSpecialEvent.SpecialEventName.BatteryGaugeNotInstalled.ToString();
                 SendNotifyUIToJS(protocol); 
                 return;
             }
 
-            if (protocol.id == Constants.CONTROL_ID_VANTAGETOOLBAR)
+            if (protocol.id == Constants.CONTROL_ID_VANTAGE_TOOLBAR)
             {
                 if (String.IsNullOrEmpty(protocol.value)) { return; }
                 // Only the exact string "true" enables the toolbar. The setting is saved before

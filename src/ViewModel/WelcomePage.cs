@@ -81,7 +81,7 @@ namespace PriroNia.ViewModel
             if (!AppManager.CheckIfIntalledBG())
             {
                 protocol.callback = GenerateSpecialEvent.callbackName;
-                protocol.value = ((int)GenerateSpecialEvent.SpecialEventType.BatteryGaugeNotInstalled).ToString();
+                protocol.value = ((int)GenerateSpecialEvent.SpecialEventName.BatteryGaugeNotInstalled).ToString();
                 protocol.evt = GenerateSpecialEvent.SpecialEventName.BatteryGaugeNotInstalled.ToString();
                 SendNotifyUIToJS(protocol);
                 return;
