@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Evritra.Modern.Utilities.Services.Logging;
 using Microsoft.Toolkit.Forms.UI.Controls;
 using Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT;
@@ -67,6 +68,24 @@ namespace PriroNia.WebExtension
                 return;
             }
 
+            // Handlers may wait on tasks that need the UI thread, so they run on a worker thread;
+            // the answer goes back to the page on the UI thread.
+            Task.Run(() =>
+            {
+                JObject reply = Answer(call);
+                try
+                {
+                    webView.BeginInvoke(new Action(() => Send("bridgeReply", reply)));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window has closed, so there is no page left to answer.
+                }
+            });
+        }
+
+        private JObject Answer(JObject call)
+        {
             var reply = new JObject { ["id"] = call["id"] };
             string name = call.Value<string>("handler") ?? string.Empty;
             try
@@ -90,7 +109,7 @@ namespace PriroNia.WebExtension
                 Logger.Log(Logger.LogSeverity.Error, "Bridge handler {0} failed: {1}", name, ex.Message);
                 reply["error"] = ex.Message;
             }
-            Send("bridgeReply", reply);
+            return reply;
         }
 
         private static JToken ToJson(object value)
