@@ -17,8 +17,11 @@ case "${1:-}" in
     test)
         packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
         status=0
+        # The tests get a home and a machine registry of their own (Mono keeps HKCU under $HOME
+        # and HKLM under $MONO_REGISTRY_PATH).
+        export HOME=$(mktemp -d) && export MONO_REGISTRY_PATH=$HOME/machine-registry
         (cd "$testout" && xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-            PriroNia.Tests.dll -noappdomain -parallel none -xml "$testout/results.xml") || status=$?
+            PriroNia.Tests.dll -noshadow -parallel none -xml "$testout/results.xml") || status=$?
         python3 - "$testout/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')
@@ -27,6 +30,7 @@ PY
         exit $status
         ;;
     run)
-        cd "$out" && exec xvfb-run -a mono PriroNia.exe
+        # A window manager is what lets the maximized window fill the screen.
+        cd "$out" && exec xvfb-run -a sh -c 'matchbox-window-manager -use_titlebar no >/dev/null 2>&1 & exec mono PriroNia.exe'
         ;;
 esac

@@ -19,12 +19,15 @@ namespace PriroNia.Tests
     {
         private readonly BlockingCollection<string> toPage = new BlockingCollection<string>();
         private readonly BlockingCollection<JObject> fromPage = new BlockingCollection<JObject>();
-        private readonly TextReader oldIn = Console.In;
         private readonly TextWriter oldOut = Console.Out;
         private readonly Thread thread;
         private int nextId = 1;
+        private Form form;
 
-        public PageHarness(bool throughProgramMain = false)
+        /// <summary>
+        /// Starts the program as Program.Main does, or its MainForm alone, or the given form.
+        /// </summary>
+        public PageHarness(bool throughProgramMain = false, Func<Form> createForm = null)
         {
             Console.SetIn(new FeedReader(toPage));
             Console.SetOut(new LineWriter(fromPage));
@@ -36,7 +39,8 @@ namespace PriroNia.Tests
                 }
                 else
                 {
-                    Application.Run(new MainForm());
+                    form = createForm == null ? new MainForm() : createForm();
+                    Application.Run(form);
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
@@ -90,11 +94,19 @@ namespace PriroNia.Tests
         {
             if (!thread.Join(0))
             {
-                Call("operateWindow", new { action = "Close" });
+                if (form == null || form is MainForm)
+                {
+                    Send("{\"handler\":\"operateWindow\",\"args\":{\"action\":\"Close\"}}");
+                }
+                else
+                {
+                    form.BeginInvoke(new Action(form.Close));
+                }
                 thread.Join(20000);
             }
+            // The page's input ends here; the next window reads its own.
+            Console.SetIn(TextReader.Null);
             toPage.CompleteAdding();
-            Console.SetIn(oldIn);
             Console.SetOut(oldOut);
         }
 
