@@ -61,7 +61,7 @@ namespace PriroNia.Tests
         public JObject Call(string handler, object args = null)
         {
             int id = nextId++;
-            Send(new JObject { ["handler"] = handler, ["args"] = args == null ? new JObject() : JObject.FromObject(args), ["id"] = id }.ToString());
+            Send(new JObject { ["handler"] = handler, ["args"] = args == null ? new JObject() : JObject.FromObject(args), ["id"] = id }.ToString(Newtonsoft.Json.Formatting.None));
             return Next(m => (string)m["function"] == "bridgeReply" && (int)Message(m)["id"] == id);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using System.Threading.Tasks;
 using Evritra.Modern.Utilities.Services.Logging;
 using Microsoft.Toolkit.Forms.UI.Controls;
@@ -69,13 +70,15 @@ namespace PriroNia.WebExtension
             }
 
             // Handlers may wait on tasks that need the UI thread, so they run on a worker thread;
-            // the answer goes back to the page on the UI thread.
+            // the answer goes back to the page on the UI thread, through the window, whose handle
+            // exists before the page's own.
+            Control window = webView.FindForm() ?? (Control)webView;
             Task.Run(() =>
             {
                 JObject reply = Answer(call);
                 try
                 {
-                    webView.BeginInvoke(new Action(() => Send("bridgeReply", reply)));
+                    window.BeginInvoke(new Action(() => Send("bridgeReply", reply)));
                 }
                 catch (InvalidOperationException)
                 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -271,6 +272,14 @@ namespace Microsoft.Toolkit.Forms.UI.Controls
             });
         }
 
+        private static WebView[] ListeningViews()
+        {
+            lock (sync)
+            {
+                return liveViews.Where(view => view.Source != null && view.ScriptNotify != null).ToArray();
+            }
+        }
+
         private static void Forget(WebView view)
         {
             lock (sync)
@@ -318,10 +327,12 @@ namespace Microsoft.Toolkit.Forms.UI.Controls
                     {
                         continue;
                     }
+                    // A page's script cannot send before the page has loaded, so a line waits for
+                    // a loaded page that listens.
                     WebView[] views;
-                    lock (sync)
+                    while ((views = ListeningViews()).Length == 0)
                     {
-                        views = liveViews.ToArray();
+                        Thread.Sleep(50);
                     }
                     foreach (var view in views)
                     {
