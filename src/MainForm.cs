@@ -81,6 +81,7 @@ namespace PriroNia
         private void StopJSBridge()
         {
             if (null != bridge) bridge.Stop();
+            CoreWrapper.OnOpen -= OnOpen;
         }
 
         private void MainForm_Load(object sender, EventArgs e)
