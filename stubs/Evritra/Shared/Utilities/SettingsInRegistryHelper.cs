@@ -1,6 +1,7 @@
 // Stand-in for the vendor's registry settings: the RunOnce entry that runs the app once with
 // /uninstall at the next sign-in after an update, and the launch-after-update flag.
-using System.Reflection;
+using System;
+using System.IO;
 using Evritra.WelcomeApp.Shared.Services.SSO;
 
 namespace Evritra.WelcomeApp.Shared.Utilities
@@ -11,11 +12,13 @@ namespace Evritra.WelcomeApp.Shared.Utilities
         private const string RunOnceName = "PriroNia";
         // The app's own uninstall argument (PriroNia.Constants.UninstallParam).
         private const string UninstallParam = "/uninstall";
+        // The app's own file name (PriroNia.Constants.AppFileName), in the program folder.
+        private const string AppFileName = "PriroNia.exe";
 
         /// <summary>HKCU\...\RunOnce\PriroNia = "<this program>" /uninstall.</summary>
         public static void SetRunOnce()
         {
-            string program = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppFileName);
             Registry.HCUR.Set(RunOnceKey, RunOnceName, "\"" + program + "\" " + UninstallParam);
         }
 
