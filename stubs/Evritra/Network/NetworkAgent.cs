@@ -1,7 +1,6 @@
-// Stand-in for the vendor's network wrapper: connectivity from System.Net.NetworkInformation.
-using System.Linq;
-using System.Net;
+// Stand-in for the vendor's network wrapper: connectivity from the machine's network interfaces.
 using System.Net.NetworkInformation;
+using Windows.Networking.Connectivity;
 
 namespace Evritra.Modern.Utilities.Services.Wrappers.Network
 {
@@ -24,32 +23,25 @@ namespace Evritra.Modern.Utilities.Services.Wrappers.Network
     public class NetworkAgent : INetworkAgent
     {
         /// <summary>
-        /// An up, non-loopback interface with a default gateway gives InternetAccess; one without a
-        /// gateway gives LocalAccess; none gives None.
+        /// The connectivity of the Windows.Networking.Connectivity stand-in's internet profile.
         /// </summary>
         public NetworkConnectivity GetNetworkConnectivity()
         {
-            NetworkConnectivity result = NetworkConnectivity.None;
             try
             {
-                foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+                ConnectionProfile profile = NetworkInformation.GetInternetConnectionProfile();
+                if (profile == null)
                 {
-                    if (nic.OperationalStatus != OperationalStatus.Up || nic.NetworkInterfaceType == NetworkInterfaceType.Loopback)
-                    {
-                        continue;
-                    }
-                    result = NetworkConnectivity.LocalAccess;
-                    if (nic.GetIPProperties().GatewayAddresses.Any(g => g.Address != null && !g.Address.Equals(IPAddress.Any) && !g.Address.Equals(IPAddress.IPv6Any)))
-                    {
-                        return NetworkConnectivity.InternetAccess;
-                    }
+                    return NetworkConnectivity.None;
                 }
+                return profile.GetNetworkConnectivityLevel() == NetworkConnectivityLevel.InternetAccess
+                    ? NetworkConnectivity.InternetAccess : NetworkConnectivity.LocalAccess;
             }
             catch (NetworkInformationException)
             {
                 // The interfaces cannot be read: no network known.
+                return NetworkConnectivity.None;
             }
-            return result;
         }
     }
 }

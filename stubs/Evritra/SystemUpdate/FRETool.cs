@@ -280,20 +280,9 @@ namespace Evritra.WelcomeApp.Shared.Services
         {
             string extension = Path.GetExtension(installer).ToLowerInvariant();
             string quoted = "\"" + installer + "\"";
-            if (IsUnix())
+            if (IsUnix() && extension == ".sh" && Posix.access(installer, Posix.X_OK) != 0)
             {
-                if (extension == ".sh" && Posix.access(installer, Posix.X_OK) != 0)
-                {
-                    return new ProcessStartInfo("/bin/sh", quoted);
-                }
-            }
-            else if (extension == ".cmd" || extension == ".bat")
-            {
-                return new ProcessStartInfo("cmd.exe", "/c \"" + quoted + "\"");
-            }
-            else if (extension == ".msi")
-            {
-                return new ProcessStartInfo("msiexec.exe", "/i " + quoted);
+                return new ProcessStartInfo("/bin/sh", quoted);
             }
             return new ProcessStartInfo(installer);
         }
