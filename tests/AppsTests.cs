@@ -76,12 +76,15 @@ namespace PriroNia.Tests
                 {
                     // Sent without waiting for the reply, which may come after the first events.
                     page.Send("{\"handler\":\"downloadAndInstall\",\"args\":{\"app\":{\"guid\":\"" + Migration + "\"},\"eventName\":\"DownloadAndInstallProgress\"}}");
-                    var events = new List<JToken> { page.Event("DownloadAndInstallProgress")["data"] };
-                    while ((string)events.Last()["progress"] != "1")
+                    // Reports 2/128 to 128/128, then the completion at 1. Mono may deliver the
+                    // window's queued calls out of order, so the values are compared as a set.
+                    var events = new List<JToken>();
+                    while (events.Count < 128)
                     {
                         events.Add(page.Event("DownloadAndInstallProgress")["data"]);
                     }
-                    Assert.Equal((2.0 / 128).ToString(), (string)events[0]["progress"]);
+                    var expected = Enumerable.Range(2, 127).Select(chunks => (chunks / 128.0).ToString());
+                    Assert.Equal(expected, events.Select(e => (string)e["progress"]).Distinct().OrderBy(double.Parse));
                     Assert.All(events, e => Assert.Equal(Migration + " downloading", e["appId"] + " " + e["status"]));
                 }
                 Assert.True(WaitFor(() => File.Exists(downloaded) && new FileInfo(downloaded).Length == 128 * 64 * 1024));
