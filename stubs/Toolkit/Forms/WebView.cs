@@ -317,9 +317,15 @@ namespace Microsoft.Toolkit.Forms.UI.Controls
                     string line = input.ReadLine();
                     if (line == null)
                     {
-                        if (input == Console.In)
+                        // Decided under the lock, so a navigation after a new Console.SetIn either
+                        // finds this reader going on or starts the next one.
+                        lock (sync)
                         {
-                            break;
+                            if (input == Console.In)
+                            {
+                                scriptReader = null;
+                                return;
+                            }
                         }
                         continue;
                     }
@@ -355,7 +361,10 @@ namespace Microsoft.Toolkit.Forms.UI.Controls
             {
                 lock (sync)
                 {
-                    scriptReader = null;
+                    if (scriptReader == Thread.CurrentThread)
+                    {
+                        scriptReader = null;
+                    }
                 }
             }
         }
