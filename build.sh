@@ -12,7 +12,7 @@ testout=$root/tests/bin/Debug/net48
 for dir in "$out" "$testout"; do
     gcc -shared -fPIC -o "$dir/libkernel32.so" stubs/native/kernel32.c
 done
-export PATH=$root/stubs/shell:$PATH MONO_IOMAP=all
+export PATH=$root/stubs/shell:$PATH
 case "${1:-}" in
     test)
         packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')

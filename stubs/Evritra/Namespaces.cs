@@ -1,4 +1,4 @@
-// Stand-in for vendor namespaces that src imports but takes no type from: one internal type makes each exist.
+// Stand-in for vendor and WinRT namespaces that src imports but takes no type from: one internal type makes each exist.
 namespace Evritra.Modern.Communication.MITCP
 {
     internal static class NamespaceAnchor
@@ -63,6 +63,13 @@ namespace Evritra.WelcomeApp.Shared.Services.Entitlement
 }
 
 namespace Evritra.WelcomeApp.Shared.Services.WCA
+{
+    internal static class NamespaceAnchor
+    {
+    }
+}
+
+namespace Windows.ApplicationModel.Resources.Core
 {
     internal static class NamespaceAnchor
     {

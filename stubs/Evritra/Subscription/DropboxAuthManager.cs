@@ -14,7 +14,7 @@ namespace Evritra.WelcomeApp.Shared.Services
             {
                 return string.Empty;
             }
-            return ConfigurationAgent.GetInstance().GetStringSettingAsync("Dropbox." + name).Result ?? string.Empty;
+            return ConfigurationAgent.GetInstance().GetStringSettingAsync("Dropbox." + name).Result;
         }
     }
 }

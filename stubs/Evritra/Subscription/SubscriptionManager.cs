@@ -1,7 +1,6 @@
 // Stand-in for the vendor's subscription service: reads the subscription from the local file named by the setting SubscriptionFile.
 using System;
 using System.IO;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Evritra.Modern.Utilities.Services.Logging;
@@ -34,7 +33,7 @@ namespace Evritra.WelcomeApp.Shared.Services
             {
                 return Task.FromResult<PriroNiaSubscription>(null);
             }
-            string path = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.ExpandEnvironmentVariables(setting)));
+            string path = ConfigurationAgent.ResolvePath(setting);
             var subscription = new PriroNiaSubscription();
             try
             {
@@ -42,14 +41,7 @@ namespace Evritra.WelcomeApp.Shared.Services
                 {
                     return Task.FromResult<PriroNiaSubscription>(null);
                 }
-                foreach (string line in File.ReadAllLines(path))
-                {
-                    int split = line.IndexOf('=');
-                    if (!line.TrimStart().StartsWith("#") && split > 0)
-                    {
-                        subscription.AppSettingList.Add(new KeyValuePair<string, string>(line.Substring(0, split).Trim(), line.Substring(split + 1).Trim()));
-                    }
-                }
+                subscription.AppSettingList = ConfigurationAgent.ReadKeyValueLines(path);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Evritra.Modern.Contracts.SystemOptimization.SystemUpdate;
@@ -108,7 +107,7 @@ namespace Evritra.WelcomeApp.Shared.Services
                 Logger.Log(Logger.LogSeverity.Error, "FRETool: the setting CatalogFolder is not set");
                 return DoDownloadAndInstallResultStatus.GetInstallerInfoFailed;
             }
-            string entry = Path.Combine(ResolvePath(catalogSetting), appId);
+            string entry = Path.Combine(ConfigurationAgent.ResolvePath(catalogSetting), appId);
             if (!Directory.Exists(entry))
             {
                 Logger.Log(Logger.LogSeverity.Error, "FRETool: no catalogue entry {0}", entry);
@@ -128,7 +127,7 @@ namespace Evritra.WelcomeApp.Shared.Services
             string downloadSetting = GetSetting("DownloadFolder");
             string downloadFolder = downloadSetting.Length == 0
                 ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PriroNia", "Downloads")
-                : ResolvePath(downloadSetting);
+                : ConfigurationAgent.ResolvePath(downloadSetting);
             string downloaded = Path.Combine(downloadFolder, appId, Path.GetFileName(installers[0]));
 
             Report(progress, response, ProgressStatus.StartToDoTask, 0);
@@ -198,10 +197,6 @@ namespace Evritra.WelcomeApp.Shared.Services
                 {
                     File.Delete(part);
                     return DoDownloadAndInstallResultStatus.DownloadCanceled;
-                }
-                if (IsUnix() && Posix.access(installer, Posix.X_OK) == 0)
-                {
-                    Posix.chmod(part, Posix.Mode755);
                 }
                 if (File.Exists(target))
                 {
@@ -278,11 +273,10 @@ namespace Evritra.WelcomeApp.Shared.Services
 
         private static ProcessStartInfo CreateStartInfo(string installer)
         {
-            string extension = Path.GetExtension(installer).ToLowerInvariant();
-            string quoted = "\"" + installer + "\"";
-            if (IsUnix() && extension == ".sh" && Posix.access(installer, Posix.X_OK) != 0)
+            // A copy loses its executable bit, so a shell script runs through the shell.
+            if (IsUnix() && Path.GetExtension(installer).ToLowerInvariant() == ".sh")
             {
-                return new ProcessStartInfo("/bin/sh", quoted);
+                return new ProcessStartInfo("/bin/sh", "\"" + installer + "\"");
             }
             return new ProcessStartInfo(installer);
         }
@@ -320,35 +314,12 @@ namespace Evritra.WelcomeApp.Shared.Services
 
         private static string GetSetting(string key)
         {
-            return ConfigurationAgent.GetInstance().GetStringSettingAsync(key).Result ?? string.Empty;
-        }
-
-        /// <summary>
-        /// Expands %VARIABLES%; a relative path is taken from the program folder.
-        /// </summary>
-        private static string ResolvePath(string value)
-        {
-            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Environment.ExpandEnvironmentVariables(value)));
+            return ConfigurationAgent.GetInstance().GetStringSettingAsync(key).Result;
         }
 
         private static bool IsUnix()
         {
             return Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX;
-        }
-
-        /// <summary>
-        /// The copy keeps the installer's executable bit on Unix (called only there).
-        /// </summary>
-        private static class Posix
-        {
-            public const int X_OK = 1;
-            public const uint Mode755 = 493;
-
-            [DllImport("libc", SetLastError = true)]
-            public static extern int access(string path, int mode);
-
-            [DllImport("libc", SetLastError = true)]
-            public static extern int chmod(string path, uint mode);
         }
     }
 }

@@ -1,27 +1,13 @@
 // Stand-in for the Windows Community Toolkit's Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT:
-// the WebView event arguments and the virtual-key codes (values as in Windows).
+// the WebView event arguments and the virtual-key codes.
 using System;
 
 namespace Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT
 {
+    /// <summary>The keys src compares (values as in Windows; other keys arrive by value).</summary>
     public enum VirtualKey
     {
-        None = 0,
-        Enter = 13,
-        Menu = 18,
-        Escape = 27,
-        F1 = 112,
-        F2 = 113,
-        F3 = 114,
-        F4 = 115,
-        F5 = 116,
-        F6 = 117,
-        F7 = 118,
-        F8 = 119,
-        F9 = 120,
-        F10 = 121,
-        F11 = 122,
-        F12 = 123
+        F4 = 115
     }
 
     public sealed class WebViewControlNewWindowRequestedEventArgs : EventArgs

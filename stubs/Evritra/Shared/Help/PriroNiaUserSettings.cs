@@ -2,12 +2,12 @@
 // whether Microsoft Edge was shown and the migration shortcut choice, kept as values of the app's
 // key HKCU\SOFTWARE\Evritra\EvritraFirstRunExperience so they survive restarts.
 using Evritra.WelcomeApp.Shared.Services.SSO;
+using Evritra.WelcomeApp.Shared.Utilities;
 
 namespace Evritra.WelcomeApp.Shared.Help
 {
     public class PriroNiaUserSettings
     {
-        private const string KeyPath = @"SOFTWARE\Evritra\EvritraFirstRunExperience";
         private static readonly PriroNiaUserSettings instance = new PriroNiaUserSettings();
 
         public static PriroNiaUserSettings GetInstance()
@@ -17,12 +17,12 @@ namespace Evritra.WelcomeApp.Shared.Help
 
         public string GetCurrentPage()
         {
-            return Registry.HCUR.GetStr(KeyPath, "CurrentPage") ?? string.Empty;
+            return Registry.HCUR.GetStr(RegistryFacts.AppKey, "CurrentPage") ?? string.Empty;
         }
 
         public void SetCurrentPage(string page)
         {
-            Registry.HCUR.Set(KeyPath, "CurrentPage", page ?? string.Empty);
+            Registry.HCUR.Set(RegistryFacts.AppKey, "CurrentPage", page ?? string.Empty);
         }
 
         public bool GetVantageToolbar()
@@ -53,14 +53,12 @@ namespace Evritra.WelcomeApp.Shared.Help
         /// <summary>A missing or unreadable value reads as false.</summary>
         private static bool GetFlag(string valueName)
         {
-            object value = Registry.HCUR.Get(KeyPath, valueName);
-            int number;
-            return value != null && int.TryParse(value.ToString(), out number) && number != 0;
+            return RegistryFacts.GetBool(Registry.HCUR, RegistryFacts.AppKey, valueName) ?? false;
         }
 
         private static void SetFlag(string valueName, bool value)
         {
-            Registry.HCUR.Set(KeyPath, valueName, value ? 1 : 0, Microsoft.Win32.RegistryValueKind.DWord);
+            RegistryFacts.SetBool(Registry.HCUR, RegistryFacts.AppKey, valueName, value);
         }
     }
 }

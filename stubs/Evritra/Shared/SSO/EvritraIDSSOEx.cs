@@ -2,12 +2,13 @@
 // setting SignInUri; the signed-in user handed over by the sign-in page is kept under
 // HKCU\SOFTWARE\Evritra\EvritraFirstRunExperience\SSO, so it is still signed in at the next start.
 using System;
+using Evritra.WelcomeApp.Shared.Utilities;
 
 namespace Evritra.WelcomeApp.Shared.Services.SSO
 {
     public class EvritraIDSSOEx
     {
-        private const string UserKey = @"SOFTWARE\Evritra\EvritraFirstRunExperience\SSO";
+        private const string UserKey = RegistryFacts.AppKey + @"\SSO";
         private static readonly EvritraIDSSOEx instance = new EvritraIDSSOEx();
         private string lastError = string.Empty;
 

@@ -4,11 +4,7 @@ namespace Windows.Graphics.Display
     [global::System.Flags]
     public enum DisplayOrientations
     {
-        None = 0,
-        Landscape = 1,
-        Portrait = 2,
-        LandscapeFlipped = 4,
-        PortraitFlipped = 8
+        Landscape = 1
     }
 
     public sealed class DisplayInformation

@@ -69,7 +69,7 @@ namespace Windows.Networking.Connectivity
             return interfaces.Count == 0 ? null : new ConnectionProfile(interfaces);
         }
 
-        internal static IEnumerable<NetworkInterface> UpInterfaces()
+        private static IEnumerable<NetworkInterface> UpInterfaces()
         {
             return NetworkInterface.GetAllNetworkInterfaces().Where(n =>
                 n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.OperationalStatus == OperationalStatus.Up);
