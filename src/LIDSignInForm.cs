@@ -185,6 +185,7 @@ namespace PriroNia
 
         private void LIDSignInForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            StopTimer();
             webView.DOMContentLoaded -= WebView_DOMContentLoaded;
             webView.NewWindowRequested -= WebViewHelp.WebView_NewWindowRequested;
             webView.Stop();

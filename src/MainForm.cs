@@ -174,6 +174,7 @@ namespace PriroNia
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -164,10 +164,18 @@ namespace PriroNia.Tests
                 Assert.NotNull(page.Event("BatteryGaugeNotInstalled"));
                 Assert.False(Opt("VantageToolbar"));
 
-                Directory.CreateDirectory(Path.Combine(Gauge, "Evritra", "BatteryGauge"));
-                File.WriteAllText(Path.Combine(Gauge, "Evritra", "BatteryGauge", "ShowBatteryGauge.lnk"), "");
-                page.Call("createOrRemoveToolbar", new { create = true });
+                // Mono runs an executable shortcut file itself, as the shell opens a shortcut.
+                string link = Path.Combine(Gauge, "Evritra", "BatteryGauge", "ShowBatteryGauge.lnk"), shown = Path.Combine(Gauge, "shown");
+                Directory.CreateDirectory(Path.GetDirectoryName(link));
+                File.WriteAllText(link, "#!/bin/sh\ntouch \"" + shown + "\"\n");
+                Process.Start("chmod", "+x \"" + link + "\"").WaitForExit();
+                Assert.Null(page.Call("createOrRemoveToolbar", new { create = true })["error"]);
                 Assert.True(Opt("VantageToolbar"));
+                for (int i = 0; i < 100 && !File.Exists(shown); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.True(File.Exists(shown));
                 Assert.Null(page.Call("createOrRemoveToolbar", new { create = false })["error"]);
                 Assert.False(Opt("VantageToolbar"));
                 Assert.Null(page.Event("BatteryGaugeNotInstalled", 500));

@@ -211,18 +211,24 @@ namespace PriroNia.Model
         /// <param name="protocolLogic">The protocol.</param>
         private async void GetModelName(dynamic protocolLogic)
         {
-            // Cancels the machine-information query after 5 seconds. Because the method is async
-            // void, a cancellation or any other failure is not observed by CallCSharpFromJs, and
-            // no callback is sent to the page.
-            using (CancellationTokenSource source = new CancellationTokenSource(5000))
+            // Cancels the machine-information query after 5 seconds. A cancellation or any other
+            // failure is logged here, and no callback is sent to the page.
+            try
             {
-                var info = await Evritra.WelcomeApp.Shared.Services.MachineInformationManager.GetInstance().GetMachineInformationAsync(source.Token);
+                using (CancellationTokenSource source = new CancellationTokenSource(5000))
+                {
+                    var info = await Evritra.WelcomeApp.Shared.Services.MachineInformationManager.GetInstance().GetMachineInformationAsync(source.Token);
 
-                InteractionProtocolInUI protocolUI = new InteractionProtocolInUI();
-                // Family is what the page receives as the model name.
-                protocolUI.value = info.Family;
-                protocolUI.callback = protocolLogic.parameters.paramUI.callback;
-                MainPage.GetInstance().SendNotifyUIToJS(protocolUI);
+                    InteractionProtocolInUI protocolUI = new InteractionProtocolInUI();
+                    // Family is what the page receives as the model name.
+                    protocolUI.value = info.Family;
+                    protocolUI.callback = protocolLogic.parameters.paramUI.callback;
+                    MainPage.GetInstance().SendNotifyUIToJS(protocolUI);
+                }
+            }
+            catch (Exception ex)
+            {
+                Evritra.Modern.Utilities.Services.Logging.Logger.Log(Evritra.Modern.Utilities.Services.Logging.Logger.LogSeverity.Error, "Cannot get the model name." + ex.Message);
             }
         }
 
@@ -275,11 +281,18 @@ namespace PriroNia.Model
                 var subscriptionAgent = SubscriptionManager.GetInstance(networkAgent);
                 // Task.Run runs the async call on the thread pool, so awaiting .Result does not
                 // wait on the caller's synchronization context. A failure surfaces here as an
-                // AggregateException.
-                subscription = System.Threading.Tasks.Task.Run(async () =>
+                // AggregateException; it is logged and the subscription stays null.
+                try
                 {
-                    return await subscriptionAgent.GetSubscriptionAsync(cts.Token);
-                }).Result;
+                    subscription = System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        return await subscriptionAgent.GetSubscriptionAsync(cts.Token);
+                    }).Result;
+                }
+                catch (AggregateException ex)
+                {
+                    Evritra.Modern.Utilities.Services.Logging.Logger.Log(Evritra.Modern.Utilities.Services.Logging.Logger.LogSeverity.Error, "Cannot get the subscription." + ex.Message);
+                }
                 // A null subscription serializes to "null" and is still sent to the page.
                 string subscriptionJson = new JavaScriptSerializer().Serialize(subscription);
                 InteractionProtocolInUI protocolUI = new InteractionProtocolInUI();

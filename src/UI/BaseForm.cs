@@ -22,6 +22,12 @@ namespace PriroNia.UI
             // before BeginInvoke is used.
             NetworkInformation.NetworkStatusChanged += new NetworkStatusChangedEventHandler(NetworkInformation_NetworkStatusChanged);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            NetworkInformation.NetworkStatusChanged -= NetworkInformation_NetworkStatusChanged;
+            base.Dispose(disposing);
+        }
        
         private void NetworkInformation_NetworkStatusChanged(object sender)
         {

@@ -36,8 +36,8 @@ namespace PriroNia.Utilities
         private static System.Resources.ResourceManager resource =
             new System.Resources.ResourceManager("PriroNia.Properties.Resource", Assembly.GetExecutingAssembly());
 
-        private static Dictionary<string, DownloadAndInstallApp> downloadAndInstallApps =
-            new Dictionary<string, DownloadAndInstallApp>();
+        private static System.Collections.Concurrent.ConcurrentDictionary<string, DownloadAndInstallApp> downloadAndInstallApps =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, DownloadAndInstallApp>();
 
         private static ILaunchFilter welcomeLaunchFilter = new WelcomeLaunchFilter();
 
@@ -618,7 +618,7 @@ namespace PriroNia.Utilities
                 DownloadAndInstallApp downloadApp = new DownloadAndInstallApp();
                 downloadApp.progressEventName = eventName;
                 downloadApp.downlaodAndInstallAgent = new DownloadAndInstall(appId);
-                downloadAndInstallApps.Add(appId, downloadApp);
+                downloadAndInstallApps.TryAdd(appId, downloadApp);
                 Task.Run(() =>
                 {
                     downloadAndInstallApps[appId].downlaodAndInstallAgent.DownloadAndInstallResponseEvent += DownlaodAndInstallAgent_downloadAndInstallResponseEvent;
@@ -894,14 +894,14 @@ namespace PriroNia.Utilities
             {
                 if (File.Exists(vantagePath + "ShowBatteryGauge.lnk"))
                 {
-                    Process.Start(vantagePath + "ShowBatteryGauge");
+                    Process.Start(vantagePath + "ShowBatteryGauge.lnk");
                 }
             }
             else
             {
                 if (File.Exists(vantagePath + "HideBatteryGauge.lnk"))
                 {
-                    Process.Start(vantagePath + "HideBatteryGauge");
+                    Process.Start(vantagePath + "HideBatteryGauge.lnk");
                 }
             }
             return string.Empty;
@@ -1188,8 +1188,10 @@ namespace PriroNia.Utilities
             {
                 if (EventLog.SourceExists(Evritra.WelcomeApp.Shared.Constants.EventSourceName))
                 {
-                    EventLog eventLog = new EventLog(Evritra.WelcomeApp.Shared.Constants.EventLogName, ".", Evritra.WelcomeApp.Shared.Constants.EventSourceName);
-                    eventLog.WriteEntry("UpdateUserChoicesXML", EventLogEntryType.Information, 0);
+                    using (EventLog eventLog = new EventLog(Evritra.WelcomeApp.Shared.Constants.EventLogName, ".", Evritra.WelcomeApp.Shared.Constants.EventSourceName))
+                    {
+                        eventLog.WriteEntry("UpdateUserChoicesXML", EventLogEntryType.Information, 0);
+                    }
                 }
                 else
                 {

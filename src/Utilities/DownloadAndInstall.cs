@@ -206,32 +206,40 @@ namespace PriroNia.Utilities
         }
 
         /// <summary>
-        /// Unlike DownLoadApp and InstallApp, this never sets CurrentStatus and has no try/catch,
-        /// so an exception escapes the async void method.
+        /// Unlike DownLoadApp and InstallApp, this sets CurrentStatus only when the plugin call
+        /// throws (installFail); its result is reported through the response event.
         /// </summary>
         public async void DownloadAndInstallApp(string json = null)
         {
-            //New up a task id to simulate a new task
-            mTaskid = TaskManager.GetInstance().GenerateGUID();
+            try
+            {
+                //New up a task id to simulate a new task
+                mTaskid = TaskManager.GetInstance().GenerateGUID();
 
-            DownloadAndInstallAppComponentResponse response = null;
-            using (CancellationTokenSource cts = new CancellationTokenSource(3600000))
-            {
-                response = await FRETool.GetInstance().DownloadAndInstallApplication(
-                        mTaskid,
-                        mAppId,
-                        json,
-                        MonitorProgress,
-                        cts.Token);
-            }
+                DownloadAndInstallAppComponentResponse response = null;
+                using (CancellationTokenSource cts = new CancellationTokenSource(3600000))
+                {
+                    response = await FRETool.GetInstance().DownloadAndInstallApplication(
+                            mTaskid,
+                            mAppId,
+                            json,
+                            MonitorProgress,
+                            cts.Token);
+                }
 
-            if (response != null)
-            {
-                NotifyDownloadAndInstallResponse(response);
+                if (response != null)
+                {
+                    NotifyDownloadAndInstallResponse(response);
+                }
+                else
+                {
+                    MetricsFactory.GetInstance().PostLogErrorEvent(5.ToString(), "No response was received from System Update plugin", false);
+                }
             }
-            else
+            catch (Exception)
             {
-                MetricsFactory.GetInstance().PostLogErrorEvent(5.ToString(), "No response was received from System Update plugin", false);
+                // ignored.
+                CurrentStatus = DownloadAndInstallStatusDesc.installFail;
             }
         }
 

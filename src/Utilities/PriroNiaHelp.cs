@@ -129,8 +129,10 @@ namespace PriroNia.Utilities
                 // source is logged and not created.
                 if (EventLog.SourceExists(Evritra.WelcomeApp.Shared.Constants.EventSourceName))
                 {
-                    EventLog appLog = new EventLog(Evritra.WelcomeApp.Shared.Constants.EventLogName, ".", Evritra.WelcomeApp.Shared.Constants.EventSourceName);
-                    appLog.WriteEntry("UninstallFRE", EventLogEntryType.Information, 0);
+                    using (EventLog appLog = new EventLog(Evritra.WelcomeApp.Shared.Constants.EventLogName, ".", Evritra.WelcomeApp.Shared.Constants.EventSourceName))
+                    {
+                        appLog.WriteEntry("UninstallFRE", EventLogEntryType.Information, 0);
+                    }
                 }
                 else
                 {

@@ -19,6 +19,7 @@ namespace PriroNia.Utilities
                 if (IsLaunchableUri(uri))
                 {
                     Process.Start(uri.AbsoluteUri);
+                    e.Handled = true;
                 }
             }
             catch

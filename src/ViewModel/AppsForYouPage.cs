@@ -35,14 +35,15 @@ namespace PriroNia.ViewModel
             if (downloadAndInstallApps.ContainsKey(appID))
             {
                 //continue download the apps, because the apps downloaded breakoff
-                Task.Run(() => { downloadAndInstallApps[appID].DownloadAndInstallApp(appID, null); });
+                DownloadAndInstall download = downloadAndInstallApps[appID];
+                Task.Run(() => { download.DownloadAndInstallApp(appID, null); });
             }
             else
             {
                 DownloadAndInstall download = new DownloadAndInstall();
                 //start to download the App
                 downloadAndInstallApps.Add(appID, download);
-                Task.Run(() => { downloadAndInstallApps[appID].DownloadAndInstallApp(appID, null); });
+                Task.Run(() => { download.DownloadAndInstallApp(appID, null); });
             }
         }
         /// <summary>

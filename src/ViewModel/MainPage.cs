@@ -106,11 +106,11 @@ namespace PriroNia.ViewModel
         //These two functions is same in principle
         public async void HandleNotifyUIFromJS(string Json)
         {
-            // Bad or empty JSON yields an empty protocol whose page matches no entry, so it is
+            // Bad, empty or null JSON, or a message without a page, matches no entry, so it is
             // silently dropped.
             InteractionProtocolInUI protocol = GetStructFromJson(Json);
 
-            if (mMapBaseClass.ContainsKey(protocol.page))
+            if (protocol?.page != null && mMapBaseClass.ContainsKey(protocol.page))
             {
                 mMapBaseClass[protocol.page].callFunction(protocol);
             }
@@ -118,7 +118,7 @@ namespace PriroNia.ViewModel
 
         public async void HandleNotifyUIFromJS(InteractionProtocolInUI protocol)
         {
-            if (mMapBaseClass.ContainsKey(protocol.page))
+            if (protocol?.page != null && mMapBaseClass.ContainsKey(protocol.page))
             {
                 mMapBaseClass[protocol.page].callFunction(protocol);
             }
@@ -192,7 +192,7 @@ namespace PriroNia.ViewModel
             {
                 Logger.Log(Logger.LogSeverity.Error, "the method GetStructFromJson throw an exception, err info: " + ex.ToString());
             }
-            // Never returns null: the fallback instance has all fields empty.
+            // The fallback instance has all fields empty; the JSON literal null still gives null.
             return new InteractionProtocolInUI();
         }
         /// <summary>

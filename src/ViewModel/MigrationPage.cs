@@ -348,8 +348,8 @@ namespace PriroNia.ViewModel
                             }
                             else
                             { 
-                                currentStatus = DownloadAndInstallStatusDesc.installFail;
                                 SetLastError(response.ExitCode);
+                                currentStatus = DownloadAndInstallStatusDesc.installFail;
                             }
                             break;
                         default:
@@ -377,35 +377,43 @@ namespace PriroNia.ViewModel
         }
 
         /// <summary>
-        /// Unlike DownLoadApp and InstallApp, this method never changes currentStatus. Its result
-        /// is reported only through downloadAndInstallResponseEvent.
+        /// Unlike DownLoadApp and InstallApp, this method changes currentStatus only when the
+        /// plugin call throws (installFail). Its result is reported through
+        /// downloadAndInstallResponseEvent.
         /// </summary>
         public async void DownloadAndInstallApp(string appID, string json)
         {
-            mTaskid = Evritra.Modern.Plugins.SystemUpdatePlugin.TaskManager.GetInstance().GenerateGUID();
-            DownloadAndInstallAppComponentResponse response = null;
-            using (var cts = new System.Threading.CancellationTokenSource(60 * 60 * 1000))
+            try
             {
-                response = await FRETool.GetInstance().DownloadAndInstallApplication(mTaskid, appID, json, MonitorProgress, cts.Token);
-            }
-
-            if (response != null)
-            {
-                switch (response.ResultStatus)
+                mTaskid = Evritra.Modern.Plugins.SystemUpdatePlugin.TaskManager.GetInstance().GenerateGUID();
+                DownloadAndInstallAppComponentResponse response = null;
+                using (var cts = new System.Threading.CancellationTokenSource(60 * 60 * 1000))
                 {
-                    case DoDownloadAndInstallResultStatus.Successful:
-                    case DoDownloadAndInstallResultStatus.Canceled:
-                        break;
-
-                    default:
-                        break;
+                    response = await FRETool.GetInstance().DownloadAndInstallApplication(mTaskid, appID, json, MonitorProgress, cts.Token);
                 }
 
-                NotifyDownloadAndInstallResponse(response);
+                if (response != null)
+                {
+                    switch (response.ResultStatus)
+                    {
+                        case DoDownloadAndInstallResultStatus.Successful:
+                        case DoDownloadAndInstallResultStatus.Canceled:
+                            break;
+
+                        default:
+                            break;
+                    }
+
+                    NotifyDownloadAndInstallResponse(response);
+                }
+                else
+                {
+                    Evritra.WelcomeApp.Shared.Metric_Collection.MetricsFactory.GetInstance().PostLogErrorEvent(((int)Evritra.WelcomeApp.Shared.Metric_Collection.MetricsFactory.LFREError.FailedToReceiveDMResponse).ToString(), "No response was received from System Update plugin");
+                }
             }
-            else
+            catch (Exception)
             {
-                Evritra.WelcomeApp.Shared.Metric_Collection.MetricsFactory.GetInstance().PostLogErrorEvent(((int)Evritra.WelcomeApp.Shared.Metric_Collection.MetricsFactory.LFREError.FailedToReceiveDMResponse).ToString(), "No response was received from System Update plugin");
+                currentStatus = DownloadAndInstallStatusDesc.installFail;
             }
         }
 

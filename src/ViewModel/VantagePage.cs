@@ -39,9 +39,8 @@ namespace PriroNia.ViewModel
         #region * Click Event from html
 
         /// <summary>
-        /// The warranty branch runs before the battery gauge check. Its shortcuts are therefore
-        /// created even when the gauge is missing, and that click then also gets the not-installed
-        /// reply.
+        /// The warranty branch runs before the battery gauge check, so its shortcuts are created
+        /// even when the gauge is missing. Only the toolbar click gets the not-installed reply.
         /// </summary>
         public override void OnClicked(InteractionProtocolInUI protocol)
         {
@@ -65,10 +64,10 @@ namespace PriroNia.ViewModel
                 }
             }
 
-            // When the gauge is missing, every click that reaches this point is answered with the
-            // not-installed event, whatever its control. The incoming message is reused, so its
-            // callback, value and evt fields are overwritten before it is sent back.
-            if (!AppManager.CheckIfIntalledBG())
+            // When the gauge is missing, the toolbar click is answered with the not-installed
+            // event. The incoming message is reused, so its callback, value and evt fields are
+            // overwritten before it is sent back.
+            if (protocol.id == Constants.CONTROL_ID_VANTAGE_TOOLBAR && !AppManager.CheckIfIntalledBG())
             {
                 //send back evnet
                 protocol.callback = GenerateSpecialEvent.callbackName;
@@ -109,12 +108,12 @@ namespace PriroNia.ViewModel
                 // The path constant is joined without a separator, so it must end with one. If the
                 // shortcut file is missing, nothing is started.
                 if (File.Exists(VantageToolbarAppPath + "ShowBatteryGauge.lnk"))
-                    Process.Start(VantageToolbarAppPath + "ShowBatteryGauge");
+                    Process.Start(VantageToolbarAppPath + "ShowBatteryGauge.lnk");
             }
             else
             {
                 if (File.Exists(VantageToolbarAppPath + "HideBatteryGauge.lnk"))
-                    Process.Start(VantageToolbarAppPath + "HideBatteryGauge");
+                    Process.Start(VantageToolbarAppPath + "HideBatteryGauge.lnk");
             }
 
             // Always returns empty, so callers get no success or failure signal.

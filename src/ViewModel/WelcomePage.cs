@@ -75,10 +75,9 @@ namespace PriroNia.ViewModel
                 }
             }
 
-            // Runs for every click, including metric and warranty clicks already handled above;
-            // without the battery gauge it sends the not-installed event back on the same protocol
-            // object and skips the toolbar step.
-            if (!AppManager.CheckIfIntalledBG())
+            // Only for the toolbar click: without the battery gauge it sends the not-installed
+            // event back on the same protocol object and skips the toolbar step.
+            if (protocol.id == Constants.CONTROL_ID_WELCOME_VANTAGETOOLBAR && !AppManager.CheckIfIntalledBG())
             {
                 protocol.callback = GenerateSpecialEvent.callbackName;
                 protocol.value = ((int)GenerateSpecialEvent.SpecialEventName.BatteryGaugeNotInstalled).ToString();
@@ -124,14 +123,14 @@ namespace PriroNia.ViewModel
             {
                 if (File.Exists(lbgDir + "ShowBatteryGauge.lnk"))
                 {
-                    Process.Start(lbgDir + "ShowBatteryGauge");
+                    Process.Start(lbgDir + "ShowBatteryGauge.lnk");
                 }
             }
             else
             {
                 if (File.Exists(lbgDir + "HideBatteryGauge.lnk"))
                 {
-                    Process.Start(lbgDir + "HideBatteryGauge");
+                    Process.Start(lbgDir + "HideBatteryGauge.lnk");
                 }
             }
             return string.Empty;

@@ -18,6 +18,9 @@ namespace Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT
         }
 
         public Uri Uri { get; private set; }
+
+        /// <summary>Set by a handler that opened the window itself (no page here opens one).</summary>
+        public bool Handled { get; set; }
     }
 
     public sealed class WebViewControlAcceleratorKeyPressedEventArgs : EventArgs
