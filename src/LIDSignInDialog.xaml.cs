@@ -139,11 +139,11 @@ namespace PriroNia
                     }
 
                     // Fix IE lenove id password box Style issue
-                    string content1 = ".comForm .bd input[type=text], .comForm .bd input[type=password] { margin-left: -5%;}";
+                    string passwordBoxStyle = ".comForm .bd input[type=text], .comForm .bd input[type=password] { margin-left: -5%;}";
                     // Index -1 appends the sheet after the page's own sheets, so this margin rule
                     // wins over earlier equal rules.
                     IHTMLStyleSheet oStyleSheet = (evritraIDWB.Document as mshtml.IHTMLDocument2).createStyleSheet("", -1);
-                    oStyleSheet.cssText = content1;
+                    oStyleSheet.cssText = passwordBoxStyle;
                 }
             }
         }

@@ -121,11 +121,11 @@ namespace PriroNia.Utilities
         public static async Task<bool> WarrantyAvailabeAsync()
         {
             MachineInfo info = GetMachineInfo();
-            var mtm = info.SerialNumber?.ToLowerInvariant();
-            var pn = info.Mtm?.ToLowerInvariant();
+            var serialNumber = info.SerialNumber?.ToLowerInvariant();
+            var mtm = info.Mtm?.ToLowerInvariant();
             string area = info.Region != null ? info.Region.ToLowerInvariant() : "us";
             string lang = info.Language != null ? info.Language.ToLowerInvariant().Substring(0, 2) : "en";
-            string url = $"https://pcsupport.example/api/v4/upsellAggregation/vantage/warrantySummaryInfo?sn={mtm}&mtm={pn}&geo={area}&language={lang}&clientId=vantage";
+            string url = $"https://pcsupport.example/api/v4/upsellAggregation/vantage/warrantySummaryInfo?sn={serialNumber}&mtm={mtm}&geo={area}&language={lang}&clientId=vantage";
             Uri uri = new Uri(url);
             using (HttpClient client = new HttpClient())
             {

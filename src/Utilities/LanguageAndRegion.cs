@@ -106,8 +106,8 @@ namespace PriroNia.Utilities
             string strRegion = "en_US";
             try
             {
-                RegionInfo _CI = new RegionInfo(_currentCI.Name);
-                strRegion = _currentCI.TwoLetterISOLanguageName + "_" + _CI.TwoLetterISORegionName;
+                RegionInfo regionInfo = new RegionInfo(_currentCI.Name);
+                strRegion = _currentCI.TwoLetterISOLanguageName + "_" + regionInfo.TwoLetterISORegionName;
             }
             catch (Exception e)
             {

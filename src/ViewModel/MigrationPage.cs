@@ -69,15 +69,15 @@ namespace PriroNia.ViewModel
                         break;
 
                 case DownloadAndInstallStatusDesc.downloadSuccess:
-                    var protocol1 = new InteractionProtocolInUI();
-                    protocol1.page = className;
-                    protocol1.callback = "updateProgressBar";
-                    protocol1.status = "downloadSuccess";
+                    var downloadSuccessProtocol = new InteractionProtocolInUI();
+                    downloadSuccessProtocol.page = className;
+                    downloadSuccessProtocol.callback = "updateProgressBar";
+                    downloadSuccessProtocol.status = "downloadSuccess";
                     // The install below starts synchronously inside the status setter of
                     // DownLoadApp. Its new task ID replaces the one OnCancel targets, and its
                     // "installing" status is raised before DownLoadApp finishes. It always uses
                     // the fixed ID, not the ID the page sent for the download.
-                    SendNotifyUIToJS(protocol1);
+                    SendNotifyUIToJS(downloadSuccessProtocol);
 
                     //Request to install VLMA app anyway
                     downloadAndInstallDM.InstallApp("FCF9F618-10F4-4230-99DD-F9B1CCB316AF", string.Empty);
