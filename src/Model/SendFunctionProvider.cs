@@ -23,7 +23,7 @@ namespace PriroNia.Model
         /// </summary>
         /// <param name="protocol">Protocol string</param>
         /// <returns>empty string</returns>
-        public override string CallCSharpFromJs(object protocol)
+        public override string CallCSharpFromJs(dynamic protocol)
         {
 
             try
@@ -31,7 +31,7 @@ namespace PriroNia.Model
                 // Each member is resolved at runtime. If the page omits parameters, paramLogic or
                 // type, this throws and is handled by the catch below rather than reaching the
                 // caller.
-                var type = ((dynamic)protocol).parameters.paramLogic.type;
+                var type = protocol.parameters.paramLogic.type;
                 if (type != null)
                 {
                     // Matching is by the enum member's name text. A type that matches none of the
@@ -40,20 +40,20 @@ namespace PriroNia.Model
                     {
                         // post app page view
                         string timestamp = GetOOBEDateTime.GetTimeSinceOOBE();
-                        MetricsFactory.GetInstance().PostAppPageViewEventEx(type, ((dynamic)protocol).parameters.paramLogic.name, timestamp, ((dynamic)protocol).parameters.paramLogic.context);
+                        MetricsFactory.GetInstance().PostAppPageViewEventEx(type, protocol.parameters.paramLogic.name, timestamp, protocol.parameters.paramLogic.context);
                     }
                     else if (type == MetricsName.LaunchMethodAppItemValue.ToString())
                     {
                         // post app item value
-                        MetricsFactory.GetInstance().PostAppItemValueEventEx(type, ((dynamic)protocol).parameters.paramLogic.page, ((dynamic)protocol).parameters.paramLogic.name, ((dynamic)protocol).parameters.paramLogic.value);
+                        MetricsFactory.GetInstance().PostAppItemValueEventEx(type, protocol.parameters.paramLogic.page, protocol.parameters.paramLogic.name, protocol.parameters.paramLogic.value);
                     }
                     else if (type == MetricsName.LaunchMethodLogError.ToString())
                     {
                         // The name and value fields are converted to strings so the call binds to
                         // string arguments. Note that the page's name is the module and its value
                         // is the error code.
-                        string moduleName = Convert.ToString(((dynamic)protocol).parameters.paramLogic.name);
-                        string errorCode = Convert.ToString(((dynamic)protocol).parameters.paramLogic.value);
+                        string moduleName = Convert.ToString(protocol.parameters.paramLogic.name);
+                        string errorCode = Convert.ToString(protocol.parameters.paramLogic.value);
                         // The error code comes first here, which is the reverse of the order the
                         // fields were read in.
                         MetricsFactory.GetInstance().PostLogErrorEvent(errorCode, moduleName, false);

@@ -849,10 +849,9 @@ namespace PriroNia.Utilities
         private static void CreateGameShopShortcut(string url)
         {
             string gameShopShortcutName = resource.GetString("GAMESHOP_SHORTCUT_TEXT", System.Globalization.CultureInfo.CurrentUICulture);
-            string link = url;
             string iconPath = @"Assets\html\assets\images\shortcut\";
             string iconLocation = Environment.CurrentDirectory + "\\" + iconPath + "legion_game_shop.ico";
-            ShellAutomation.CreateUrlShortcutToDesktop(gameShopShortcutName, link, iconLocation);
+            ShellAutomation.CreateUrlShortcutToDesktop(gameShopShortcutName, url, iconLocation);
         }
 
         /// <summary>

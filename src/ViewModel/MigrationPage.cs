@@ -172,7 +172,7 @@ namespace PriroNia.ViewModel
             try
             {
                 string regPath = "SOFTWARE\\Evritra\\EvritraFirstRunExperience";
-                var value = ((RegistryInterface)Registry.HCUR).Get(regPath, "DontCreateLMAShortcut");
+                var value = Registry.HCUR.Get(regPath, "DontCreateLMAShortcut");
                 if (value == null)
                 {
                     Logger.Log(Logger.LogSeverity.Info, "can not get the value of 'DontCreateLMAShortcut'.");
@@ -194,7 +194,7 @@ namespace PriroNia.ViewModel
             try
             {
                 string regPath = "SOFTWARE\\Evritra\\EvritraFirstRunExperience";
-                if (!((RegistryInterface)Registry.HCUR).Set(regPath, "DontCreateLMAShortcut", "1"))
+                if (!Registry.HCUR.Set(regPath, "DontCreateLMAShortcut", "1"))
                 {
                     Logger.Log(Logger.LogSeverity.Info, "the value of 'DontCreateLMAShortcut' setting failed.");
                 }
@@ -210,7 +210,7 @@ namespace PriroNia.ViewModel
             try
             {
                 string regPath = "SOFTWARE\\Evritra\\EvritraFirstRunExperience";
-                if (!((RegistryInterface)Registry.HCUR).Delete(regPath, "DontCreateLMAShortcut"))
+                if (!Registry.HCUR.Delete(regPath, "DontCreateLMAShortcut"))
                 {
                     Logger.Log(Logger.LogSeverity.Info, "the item 'DontCreateLMAShortcut' deletion failed.");
                 }

@@ -72,7 +72,7 @@ namespace PriroNia.ViewModel
             try
             {
                 // The value is read from HKLM under the machine policy key.
-                object obj = ((RegistryInterface)Registry.HKLM).Get(@"SOFTWARE\Policies\Evritra\EvritraFirstRunExperience", keyName);
+                object obj = Registry.HKLM.Get(@"SOFTWARE\Policies\Evritra\EvritraFirstRunExperience", keyName);
                 if (obj != null)
                 {
                     // Returns 1 for a positive value, 2 for zero or negative, and 0 when the value
