@@ -131,7 +131,7 @@ namespace PriroNia.Utilities
                 }
                 else
                 {
-                    MetricsFactory.GetInstance().PostLogErrorEvent(5.ToString(), "No response was received from System Update plugin", false);
+                    MetricsFactory.GetInstance().PostLogErrorEvent(((int)ErrorCode.DownloadAndInstallNoResponse).ToString(), "No response was received from System Update plugin", false);
                     CurrentStatus = DownloadAndInstallStatusDesc.downloadFail;
                 }
             }
@@ -184,7 +184,7 @@ namespace PriroNia.Utilities
                 }
                 else
                 {
-                    MetricsFactory.GetInstance().PostLogErrorEvent(5.ToString(), "No response was received from System Update plugin", false);
+                    MetricsFactory.GetInstance().PostLogErrorEvent(((int)ErrorCode.DownloadAndInstallNoResponse).ToString(), "No response was received from System Update plugin", false);
                     CurrentStatus = DownloadAndInstallStatusDesc.installFail;
                 }
             }
@@ -233,7 +233,7 @@ namespace PriroNia.Utilities
                 }
                 else
                 {
-                    MetricsFactory.GetInstance().PostLogErrorEvent(5.ToString(), "No response was received from System Update plugin", false);
+                    MetricsFactory.GetInstance().PostLogErrorEvent(((int)ErrorCode.DownloadAndInstallNoResponse).ToString(), "No response was received from System Update plugin", false);
                 }
             }
             catch (Exception)

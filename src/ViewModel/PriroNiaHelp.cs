@@ -6,6 +6,7 @@ using Windows.ApplicationModel.Resources.Core;
 using Evritra.WelcomeApp.Shared.Services.SSO;
 using Evritra.WelcomeApp.Shared.Help;
 using Evritra.Modern.Utilities.Services.NetworkConnectivity;
+using PriroNia.Utilities;
 
 namespace PriroNia.ViewModel
 {
@@ -79,18 +80,18 @@ namespace PriroNia.ViewModel
                     // is absent or unreadable.
                     if (Convert.ToInt32(obj) > 0)
                     {
-                       return  1;
+                       return  (int)ADPolicyStatus.Enabled;
                     }
                     else
                     {
-                        return 2;
+                        return (int)ADPolicyStatus.Disabled;
                     }
                 }
             }
             catch
             {
             }
-            return 0;
+            return (int)ADPolicyStatus.NotConfig;
         }
     }
 
