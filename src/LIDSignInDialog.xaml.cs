@@ -67,14 +67,14 @@ namespace PriroNia
                 }
                 if (false == bNetWorkConnected)
                 {
-                    Action lanching = () =>
+                    Action closeOnDisconnect = () =>
                     {
                         // none, not failed, so the caller can tell a dropped connection from a
                         // missing sign-in address.
                         this.evritraIDStatus = EvritraIDStatus.none;
                         this.Close();
                     };
-                    this.Dispatcher.Invoke(lanching);
+                    this.Dispatcher.Invoke(closeOnDisconnect);
                 }
             }
             catch (Exception ex)
@@ -120,11 +120,11 @@ namespace PriroNia
                 var dDoc3 = evritraIDWB.Document as IHTMLDocument3;
                 if (evritraIDWB.Source.AbsoluteUri.ToString().Contains("live.com"))//case live id
                 {
-                    foreach (IHTMLElement div in dDoc3.getElementsByTagName("html"))
+                    foreach (IHTMLElement htmlElement in dDoc3.getElementsByTagName("html"))
                     {
                         // The font shrinks with the square root of the scale: at 150% the size is
                         // 1000 / √150 ≈ 81.6%, and at 200% it is ≈ 70.7%.
-                        div.style.setAttribute("font-size", (1000 / Math.Sqrt(dfactor)) + "%", 1);   //change for  New Microsoft Account
+                        htmlElement.style.setAttribute("font-size", (1000 / Math.Sqrt(dfactor)) + "%", 1);   //change for  New Microsoft Account
                     }
                 }
                 if (evritraIDWB.Source.AbsoluteUri.ToString().Contains("/preLogin")) //case evritra id
@@ -132,9 +132,9 @@ namespace PriroNia
                     IHTMLElementCollection elements = dDoc3.getElementsByTagName("select");
                     if (elements != null)
                     {
-                        foreach (IHTMLElement div in elements)
+                        foreach (IHTMLElement selectElement in elements)
                         {
-                            div.style.setAttribute("font-size", "100%", 1);  //change for input password box font style
+                            selectElement.style.setAttribute("font-size", "100%", 1);  //change for input password box font style
                         }
                     }
 
@@ -179,10 +179,10 @@ namespace PriroNia
             // the others are still cleared.
             try
             {
-                Uri evritraUri = new Uri(strUri);
+                Uri siteUri = new Uri(strUri);
                 HttpBaseProtocolFilter httpFilter = new HttpBaseProtocolFilter();
                 HttpCookieManager cookieManager = httpFilter.CookieManager;
-                HttpCookieCollection cookieCollection = cookieManager.GetCookies(evritraUri);
+                HttpCookieCollection cookieCollection = cookieManager.GetCookies(siteUri);
                 foreach (HttpCookie cookie in cookieCollection)
                 {
                     cookieManager.DeleteCookie(cookie);

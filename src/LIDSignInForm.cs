@@ -204,10 +204,10 @@ namespace PriroNia
             {
                 // A failure on one host is logged and does not stop the cleanup of the other
                 // hosts.
-                var passportUri = new Uri(strUri);
+                var siteUri = new Uri(strUri);
                 var cookieManager =
                     new HttpBaseProtocolFilter().CookieManager;
-                var cookieCollection = cookieManager.GetCookies(passportUri);
+                var cookieCollection = cookieManager.GetCookies(siteUri);
                 foreach (var item in cookieCollection)
                 {
                     cookieManager.DeleteCookie(item);

@@ -148,11 +148,11 @@ namespace PriroNia
                 }
                 if (false == bNetWorkConnected)
                 {
-                    Action lanching = () =>
+                    Action notifyDisconnect = () =>
                     {
                         this.NotifyUIFromCSharp(ViewModel.GenerateSpecialEvent.GetNetWorkDisconnectProtocolStr());
                     };
-                    this.Dispatcher.Invoke(lanching);
+                    this.Dispatcher.Invoke(notifyDisconnect);
                 }
             }
             catch (Exception ex)

@@ -145,12 +145,12 @@ namespace PriroNia.ViewModel
 
                 //send notify to js
                 //this function can only be called on the ui thread.
-                mainWindowsPointer.Dispatcher.Invoke((System.Action)(() =>
+                mainWindowsPointer.Dispatcher.Invoke(() =>
                 {
                     // Dispatcher.Invoke blocks the calling thread until the UI thread has run
                     // this.
                     mainWindowsPointer.NotifyUIFromCSharp(json);
-                }));
+                });
 
             }
             catch (Exception ex)
@@ -164,10 +164,10 @@ namespace PriroNia.ViewModel
             try
             {
                 //send notify to js
-                mainWindowsPointer.Dispatcher.Invoke((System.Action)(() =>
+                mainWindowsPointer.Dispatcher.Invoke(() =>
                 {
                     mainWindowsPointer.NotifyUIFromCSharp(json);
-                }));
+                });
             }
             catch (Exception ex)
             {

@@ -63,10 +63,10 @@ namespace PriroNia.ViewModel
                     var messageValue = JObject.Parse(protocol.value);
                     // A JSON boolean true converts to the string "True", so this matches both true
                     // and "True".
-                    bool isCheckbox = messageValue?.GetValue("check")?.ToString() == "True";
+                    bool isChecked = messageValue?.GetValue("check")?.ToString() == "True";
                     // The shortcut is created only when the checkbox is offered and the user
                     // ticked it.
-                    if (AppManager.GetShowOrHideWarrantyCheckbox() && isCheckbox)
+                    if (AppManager.GetShowOrHideWarrantyCheckbox() && isChecked)
                     {
                         string warrantyShortcutText = messageValue?.GetValue("warranty")?.ToString();
                         string supportShortcutText = messageValue?.GetValue("support")?.ToString();
